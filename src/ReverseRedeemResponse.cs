@@ -1,0 +1,10 @@
+namespace DALSALOR
+{
+    /// <summary>
+    /// Answer to the reverse call.
+    /// </summary>
+    public class ReverseRedeemResponse
+    {
+        public string reversalId { get; set; }
+    }
+}
