@@ -483,19 +483,16 @@ namespace DALSALOR
             var response = new AccountInfoSearchResult();
             try
             {
-                // Each failing check here replaces DetailedMessage instead of adding to it. When
-                // both checks fail, only the ClientIdentifier message remains.
+                response.status.DetailedMessage = new Collection<string>();
                 if (request == null || string.IsNullOrEmpty(request.accountIdentifier))
                 {
                     isValid = false;
-                    response.status.DetailedMessage = new Collection<string>();
                     response.status.DetailedMessage.Add("RequiredFieldName accountIdentifier is missing");
                     response.status.StatusMessage = "Error";
                 }
-                if (request == null || string.IsNullOrEmpty(appData.ClientIdentifier))
+                if (string.IsNullOrEmpty(appData?.ClientIdentifier))
                 {
                     isValid = false;
-                    response.status.DetailedMessage = new Collection<string>();
                     response.status.DetailedMessage.Add("RequiredFieldName ClientIdentifier is missing");
                     response.status.StatusMessage = "Error";
                 }
@@ -1349,19 +1346,16 @@ namespace DALSALOR
             var response = new PointBalanceSearchResult();
             try
             {
-                // As in the AccountInfo validation, each failure replaces the message collection,
-                // so only the last failing check is reported.
+                response.status.DetailedMessage = new Collection<string>();
                 if (request == null || string.IsNullOrEmpty(request.accountIdentifier))
                 {
                     isValid = false;
-                    response.status.DetailedMessage = new Collection<string>();
                     response.status.DetailedMessage.Add("RequiredFieldName accountIdentifier is missing");
                     response.status.StatusMessage = "Error";
                 }
-                if (request == null || string.IsNullOrEmpty(appData.ClientIdentifier))
+                if (string.IsNullOrEmpty(appData?.ClientIdentifier))
                 {
                     isValid = false;
-                    response.status.DetailedMessage = new Collection<string>();
                     response.status.DetailedMessage.Add("RequiredFieldName ClientIdentifier is missing");
                     response.status.StatusMessage = "Error";
                 }

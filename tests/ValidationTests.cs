@@ -45,13 +45,11 @@ namespace DALSALOR.Tests
         [Fact]
         public void LookupsReportTheMissingFields()
         {
-            // AccountInfo and PointBalance keep only the last failing check's message.
-            AssertInvalid(Engine.Call((adapter, data) => adapter.AccountInfo(data), Engine.Member("")),
-                "RequiredFieldName accountIdentifier is missing");
             AssertInvalid(Engine.Call((adapter, data) => adapter.AccountInfo(data), Engine.Member(""), clientIdentifier: ""),
+                "RequiredFieldName accountIdentifier is missing",
                 "RequiredFieldName ClientIdentifier is missing");
             AssertInvalid(Engine.Call((adapter, data) => adapter.PointBalance(data), null),
-                "RequiredFieldName ClientIdentifier is missing");
+                "RequiredFieldName accountIdentifier is missing");
             // Demographics lists every missing field, and stops at a missing request.
             AssertInvalid(Engine.Call((adapter, data) => adapter.Demographics(data), null),
                 "request is required");
