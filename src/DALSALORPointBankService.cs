@@ -126,6 +126,12 @@ namespace DALSALOR
                 // First attempt uses the generic error shape: an "errors" array, or a
                 // response.status block.
                 ErrorResponse errorResponse = serializer.Deserialize<ErrorResponse>(responseErrorMessage);
+                // A redeem response reports its failure per item, so it is read in the redeem
+                // shape below.
+                if (responseErrorMessage.Contains("\"item_status\""))
+                {
+                    throw new FormatException("Redeem response shape");
+                }
                 var status = PopulateStatus(ErrorFields.FAIL, null, true);
                 string formattedError = "";
                 if (errorResponse.errors != null && errorResponse.errors.Length > 0)
@@ -145,7 +151,7 @@ namespace DALSALOR
             }
             catch (Exception)
             {
-                // The body did not parse as the generic shape, so it is tried as a redeem
+                // The body is not in the generic shape, so it is tried as a redeem
                 // response. There the failure is reported as the string "false" in item_status or
                 // status.
                 try
@@ -574,13 +580,13 @@ namespace DALSALOR
                 else
                 {
                     // For other HTTP failures, the provider's error body is read from the
-                    // exception's response. When the body is empty, the exception message is
-                    // parsed instead.
+                    // exception's response. When the body is empty, or a connection failure left
+                    // no response, the exception message is parsed instead.
                     using (var errorResponse = webException.Response)
                     {
                         using (var httpResponse = (HttpWebResponse)errorResponse)
                         {
-                            using (var stream = errorResponse.GetResponseStream())
+                            using (var stream = errorResponse?.GetResponseStream() ?? Stream.Null)
                             {
                                 using (var streamRead = new StreamReader(stream))
                                 {
@@ -641,8 +647,11 @@ namespace DALSALOR
 
                         result.participant.participantIdentity.accountIdentifier = accountNumber;
                         // Balance and conversion rate are copied from the embedded points summary.
-                        result.participant.pointBalance.pointBalance = response.pointsSummary.loyaltyPoints.ToString();
-                        result.participant.pointBalance.pointConversionRate = response.pointsSummary.programPointsToCurrencyRatio;
+                        if (response.pointsSummary != null)
+                        {
+                            result.participant.pointBalance.pointBalance = response.pointsSummary.loyaltyPoints.ToString();
+                            result.participant.pointBalance.pointConversionRate = response.pointsSummary.programPointsToCurrencyRatio;
+                        }
                         // These configuration flags are fixed values. They are not read from the
                         // provider.
                         result.participant.participantConfigurations.anonymousParticipant = false;
@@ -653,8 +662,8 @@ namespace DALSALOR
                         result.participant.contactInformation = new Obvifen.MMS.Entities.Participant.IndividualInformation();
                         result.participant.contactInformation.contactInformation = new Obvifen.MMS.Entities.Participant.ParticipantDemographics();
                         result.participant.contactInformation.contactInformation.contactName = new Obvifen.MMS.Entities.Participant.ContactName();
-                        result.participant.contactInformation.contactInformation.contactName.firstName = response.profiles.FirstOrDefault().firstName;
-                        result.participant.contactInformation.contactInformation.contactName.lastName = response.profiles.FirstOrDefault().lastName;
+                        result.participant.contactInformation.contactInformation.contactName.firstName = response.profiles?.FirstOrDefault()?.firstName;
+                        result.participant.contactInformation.contactInformation.contactName.lastName = response.profiles?.FirstOrDefault()?.lastName;
 
                         // One address is built only when extended fields are present. Missing
                         // parts become empty strings, not null.
@@ -933,7 +942,7 @@ namespace DALSALOR
                     {
                         using (var httpResponse = (HttpWebResponse)errorResponse)
                         {
-                            using (var stream = errorResponse.GetResponseStream())
+                            using (var stream = errorResponse?.GetResponseStream() ?? Stream.Null)
                             {
                                 using (var streamRead = new StreamReader(stream))
                                 {
@@ -1164,7 +1173,7 @@ namespace DALSALOR
                     {
                         using (var httpResponse = (HttpWebResponse)errorResponse)
                         {
-                            using (var stream = errorResponse.GetResponseStream())
+                            using (var stream = errorResponse?.GetResponseStream() ?? Stream.Null)
                             {
                                 using (var streamRead = new StreamReader(stream))
                                 {
@@ -1434,7 +1443,7 @@ namespace DALSALOR
                     {
                         using (var httpResponse = (HttpWebResponse)errorResponse)
                         {
-                            using (var stream = errorResponse.GetResponseStream())
+                            using (var stream = errorResponse?.GetResponseStream() ?? Stream.Null)
                             {
                                 using (var streamRead = new StreamReader(stream))
                                 {
@@ -1743,31 +1752,33 @@ namespace DALSALOR
                 }
                 else
                 {
+                    string correlationId = string.Empty;
                     using (var errorResponse = webException.Response)
                     {
                         using (var httpResponse = (HttpWebResponse)errorResponse)
                         {
-                            using (var stream = errorResponse.GetResponseStream())
+                            using (var stream = errorResponse?.GetResponseStream() ?? Stream.Null)
                             {
                                 using (var streamRead = new StreamReader(stream))
                                 {
-                                    // The provider's CorrelationId header is appended to the error
-                                    // text after a '|'. That text is then parsed by
-                                    // GetMarsStatusFromDALSALORResponse and logged.
-                                    xmlResponse = streamRead.ReadToEnd() + "| CorrelationId: " + httpResponse.Headers["CorrelationId"];
+                                    // The error body alone is parsed by
+                                    // GetMarsStatusFromDALSALORResponse. The provider's
+                                    // CorrelationId header is appended after a '|' in the log.
+                                    xmlResponse = streamRead.ReadToEnd();
+                                    correlationId = httpResponse?.Headers["CorrelationId"];
                                 }
                             }
                         }
 
                         if (string.IsNullOrEmpty(xmlResponse))
                         {
-                            xmlResponse = webException.Message + "| CorrelationId: " + errorResponse.Headers["CorrelationId"];
+                            xmlResponse = webException.Message;
                         }
                     }
 
                     serviceCallStatus = GetMarsStatusFromDALSALORResponse(xmlResponse);
 
-                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, xmlResponse, Severity.Error);
+                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, xmlResponse + "| CorrelationId: " + correlationId, Severity.Error);
                 }
             }
             catch (Exception exception)
@@ -1967,11 +1978,10 @@ namespace DALSALOR
                 cancelOptions.cancelDetails.cancelInformation.invoiceId = searchOptions.returnDetails.returnInformation.invoiceId;
 
                 cancelOptions.cancelDetails.cancelOrderInformation = new OrderInformation();
-                // This reads returnOrderInformation without a null check. The validation above
-                // does not require it, so a return without order information throws here and
-                // reaches the public wrapper.
-                cancelOptions.cancelDetails.cancelOrderInformation.originalOrderId = searchOptions.returnDetails.returnOrderInformation.originalOrderId;
-                cancelOptions.cancelDetails.cancelOrderInformation.currentOrderId = searchOptions.returnDetails.returnOrderInformation.currentOrderId;
+                // Order information is optional, as the validation above allows; without it the
+                // order ids stay empty.
+                cancelOptions.cancelDetails.cancelOrderInformation.originalOrderId = searchOptions.returnDetails.returnOrderInformation?.originalOrderId;
+                cancelOptions.cancelDetails.cancelOrderInformation.currentOrderId = searchOptions.returnDetails.returnOrderInformation?.currentOrderId;
             }
             catch
             {

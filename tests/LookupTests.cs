@@ -85,11 +85,11 @@ namespace DALSALOR.Tests
         }
 
         [Fact]
-        public void AnUnreachableServerIsAProcessFailure()
+        public void AnUnreachableServerIsAFail()
         {
             var result = Engine.Call((adapter, data) => adapter.Demographics(data), Engine.Member("M1001"));
 
-            Assert.Equal(Engine.Code(ErrorFields.PROCESS_FAILURE), result.status.StatusCode);
+            Assert.Equal(Engine.Code(ErrorFields.FAIL), result.status.StatusCode);
         }
     }
 }

@@ -85,6 +85,13 @@ namespace DALSALOR.Tests
                 Assert.Equal(Engine.Code(ErrorFields.SUCCESS), result.status.StatusCode);
                 Assert.Equal("RV1", result.transactionInformation.transactionReferenceCode);
                 Assert.Equal("4000", Balance("M1001"));
+
+                // Order information is optional.
+                options.returnDetails.returnOrderInformation = null;
+                result = Engine.Call((adapter, data) => adapter.ReturnPoints(data), options);
+
+                Assert.Equal("RV2", result.transactionInformation.transactionReferenceCode);
+                Assert.Equal("4200", Balance("M1001"));
             }
         }
 

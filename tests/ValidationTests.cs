@@ -84,18 +84,5 @@ namespace DALSALOR.Tests
                 "RequiredFieldName pointAmount is missing or invalid",
                 "RequiredFieldName originalTransactionReferenceCode is missing");
         }
-
-        [Fact]
-        public void ReturnWithoutOrderInformationIsAProcessFailure()
-        {
-            var options = new ReturnPointsSearchOptions
-            {
-                participantIdentity = Engine.Member("M1001"),
-                returnDetails = new ReturnDetails { returnInformation = new ReturnInformation { pointAmount = 10, originalTransactionReferenceCode = "RD1" } }
-            };
-            var result = Engine.Call((adapter, data) => adapter.ReturnPoints(data), options);
-            Assert.Equal(Engine.Code(ErrorFields.PROCESS_FAILURE), result.status.StatusCode);
-            Assert.Equal("500 ProcessingError calling DALSALOR", result.status.DetailedMessage[0]);
-        }
     }
 }
