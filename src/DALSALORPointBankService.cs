@@ -195,7 +195,7 @@ namespace DALSALOR
         private string CallDALSALOR(string uri, string action, string method, string token, string json, string categoryCode)
         {
             var webRequest = default(HttpWebRequest);
-            string xmlResponse = string.Empty;
+            string jsonResponse = string.Empty;
             string detailMessage = string.Empty;
             // Default timeout is 30 seconds. An optional "TimeOut" app setting in milliseconds
             // overrides it, and a non-numeric value throws here, before any event is created.
@@ -249,14 +249,14 @@ namespace DALSALOR
                     collection["identifierName"] = (custRequest.identifierName) ?? "";
                     collection["source"] = (custRequest.source) ?? "";
                     collection["embed"] = (custRequest.embed) ?? "";
-                    string strreqest = string.Format("{0}?{1}", uri, collection);
+                    string requestUrl = string.Format("{0}?{1}", uri, collection);
 
-                    webRequest = (HttpWebRequest)WebRequest.Create(strreqest);
+                    webRequest = (HttpWebRequest)WebRequest.Create(requestUrl);
                     webRequest.Accept = "application/json";
                     webRequest.ContentType = "application/json";
                     webRequest.Headers.Add("X-CAP-API-OAUTH-TOKEN", token);
 
-                    EventServiceHelper.MakeLogEntry("Sending " + action + " request to DALSALOR: ", providerEvent, AppDomain.CurrentDomain.FriendlyName, action + ": " + strreqest, Severity.Information);
+                    EventServiceHelper.MakeLogEntry("Sending " + action + " request to DALSALOR: ", providerEvent, AppDomain.CurrentDomain.FriendlyName, action + ": " + requestUrl, Severity.Information);
                 }
                 if (action == "IsRedeemable")
                 {
@@ -266,15 +266,15 @@ namespace DALSALOR
                     collection["points"] = ("Value");
                     collection["skip_validation"] = ("Value");
 
-                    string strreqest = string.Format("{0}?{1}", uri, collection);
+                    string requestUrl = string.Format("{0}?{1}", uri, collection);
 
-                    webRequest = (HttpWebRequest)WebRequest.Create(strreqest);
+                    webRequest = (HttpWebRequest)WebRequest.Create(requestUrl);
                     webRequest.Accept = "application/json";
                     webRequest.ContentType = "application/json";
                     webRequest.Headers.Add("X-CAP-API-OAUTH-TOKEN", token);
                     webRequest.Headers.Add("X-CAP-CLIENT-SIGNATURE", "Obvifen");
 
-                    EventServiceHelper.MakeLogEntry("Sending " + action + " request to DALSALOR: ", providerEvent, AppDomain.CurrentDomain.FriendlyName, action + ": " + strreqest, Severity.Information);
+                    EventServiceHelper.MakeLogEntry("Sending " + action + " request to DALSALOR: ", providerEvent, AppDomain.CurrentDomain.FriendlyName, action + ": " + requestUrl, Severity.Information);
                 }
                 // Redeem and reverse send the caller's JSON as a UTF-8 body. The byte count, not
                 // the string length, goes into ContentLength, because non-ASCII characters take
@@ -320,7 +320,7 @@ namespace DALSALOR
                 webRequest.Timeout = timeOutInMilliSeconds;
                 using (var httpWebResponse = webRequest.GetResponse() as HttpWebResponse)
                 {
-                    xmlResponse = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
+                    jsonResponse = new StreamReader(httpWebResponse.GetResponseStream()).ReadToEnd();
                 }
                 UpdateProviderEvent(Mode.Success);
                 // The token response body is never logged, so the access token stays out of the
@@ -331,7 +331,7 @@ namespace DALSALOR
                 }
                 else
                 {
-                    EventServiceHelper.MakeLogEntry("Received " + action + " Response from DALSALOR", providerEvent, AppDomain.CurrentDomain.FriendlyName, xmlResponse, Severity.Information);
+                    EventServiceHelper.MakeLogEntry("Received " + action + " Response from DALSALOR", providerEvent, AppDomain.CurrentDomain.FriendlyName, jsonResponse, Severity.Information);
                 }
             }
             catch (WebException)
@@ -348,7 +348,7 @@ namespace DALSALOR
             }
             catch (Exception ex)
             {
-                xmlResponse = ex.Message;
+                jsonResponse = ex.Message;
                 throw;
             }
             finally
@@ -356,7 +356,7 @@ namespace DALSALOR
                 webRequest = null;
             }
 
-            return xmlResponse;
+            return jsonResponse;
         }
 
         /// <summary>
@@ -518,7 +518,7 @@ namespace DALSALOR
             serviceCallStatus = new ServiceStatus();
             string action = string.Empty;
             string programCode = string.Empty;
-            string xmlResponse = string.Empty;
+            string jsonResponse = string.Empty;
 
             try
             {
@@ -530,9 +530,9 @@ namespace DALSALOR
 
                 uri = ConfigurationManager.AppSettings["GenerateTokenEndPoint"];
 
-                xmlResponse = CallDALSALOR(uri, action, "POST", "", "", "");
+                jsonResponse = CallDALSALOR(uri, action, "POST", "", "", "");
 
-                tokenResponse = serializer.Deserialize<GenerateTokenResponse>(xmlResponse);
+                tokenResponse = serializer.Deserialize<GenerateTokenResponse>(jsonResponse);
 
                 action = "GetCustomer";
                 uri = ConfigurationManager.AppSettings["GetCustomerEndpoint"];
@@ -546,23 +546,23 @@ namespace DALSALOR
                     embed = "points"
                     };
                 var custRequestString = serializer.Serialize(custRequest);
-                xmlResponse = CallDALSALOR(uri, action, "GET", tokenResponse.data.accessToken, custRequestString, "");
+                jsonResponse = CallDALSALOR(uri, action, "GET", tokenResponse.data.accessToken, custRequestString, "");
 
 
                 // The provider can report errors inside a successful HTTP response. Any body that
                 // contains an errors array with a code is treated as a failure, not deserialized
                 // as a customer.
-                if (xmlResponse.Contains("\"errors\":[") && xmlResponse.Contains("\"code\":"))
+                if (jsonResponse.Contains("\"errors\":[") && jsonResponse.Contains("\"code\":"))
                 {
-                    serviceCallStatus = GetMarsStatusFromDALSALORResponse(xmlResponse);
+                    serviceCallStatus = GetMarsStatusFromDALSALORResponse(jsonResponse);
 
-                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, xmlResponse, Severity.Error);
+                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, jsonResponse, Severity.Error);
 
                     response = null;
                 }
                 else
                 {
-                    response = serializer.Deserialize<GetCustomerResponse>(xmlResponse);
+                    response = serializer.Deserialize<GetCustomerResponse>(jsonResponse);
                     serviceCallStatus = PopulateStatus(ErrorFields.SUCCESS, new Dictionary<string, string>(), true);
                 }
 
@@ -590,22 +590,22 @@ namespace DALSALOR
                             {
                                 using (var streamRead = new StreamReader(stream))
                                 {
-                                    xmlResponse = streamRead.ReadToEnd();
+                                    jsonResponse = streamRead.ReadToEnd();
                                 }
                             }
                         }
                     }
 
-                    if (string.IsNullOrEmpty(xmlResponse))
+                    if (string.IsNullOrEmpty(jsonResponse))
                     {
                         serviceCallStatus = GetMarsStatusFromDALSALORResponse(webException.Message);
                         EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, webException.Message, Severity.Error);
                     }
                     else
                     {
-                        serviceCallStatus = GetMarsStatusFromDALSALORResponse(xmlResponse);
+                        serviceCallStatus = GetMarsStatusFromDALSALORResponse(jsonResponse);
 
-                        EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, xmlResponse, Severity.Error);
+                        EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, jsonResponse, Severity.Error);
                     }
 
                 }
@@ -888,7 +888,7 @@ namespace DALSALOR
             serviceCallStatus = new ServiceStatus();
             string action = string.Empty;
             string programCode = string.Empty;
-            string xmlResponse = string.Empty;
+            string jsonResponse = string.Empty;
 
             try
             {
@@ -897,32 +897,32 @@ namespace DALSALOR
 
                 uri = ConfigurationManager.AppSettings["GenerateTokenEndPoint"];
 
-                xmlResponse = CallDALSALOR(uri, action, "POST", "", "", "");
+                jsonResponse = CallDALSALOR(uri, action, "POST", "", "", "");
 
-                tokenResponse = serializer.Deserialize<GenerateTokenResponse>(xmlResponse);
+                tokenResponse = serializer.Deserialize<GenerateTokenResponse>(jsonResponse);
 
                 // Call Cancel/Reverse Redeem
                 action = "ReverseRedeem";
                 uri = ConfigurationManager.AppSettings["ReverseRedeemPointsEndpoint"];
                 // The reverse call uses the same token-then-call order as the lookup. The program
                 // code is passed to CallDALSALOR, which only logs it.
-                xmlResponse = CallDALSALOR(uri, action, "POST", tokenResponse.data.accessToken, JsonConvert.SerializeObject(cancelRequest), GetProgramCode(clientIdentifier));
+                jsonResponse = CallDALSALOR(uri, action, "POST", tokenResponse.data.accessToken, JsonConvert.SerializeObject(cancelRequest), GetProgramCode(clientIdentifier));
 
                 // Failure is detected from the body text. It can be an errors array with a code,
                 // or a "success" value of the string "false", written with or without a space
                 // after the colon.
-                if ((xmlResponse.Contains("\"errors\":[") && xmlResponse.Contains("\"code\":")) ||
-                    (xmlResponse.Contains("\"success\":\"false\"") || xmlResponse.Contains("\"success\": \"false\"")))
+                if ((jsonResponse.Contains("\"errors\":[") && jsonResponse.Contains("\"code\":")) ||
+                    (jsonResponse.Contains("\"success\":\"false\"") || jsonResponse.Contains("\"success\": \"false\"")))
                 {
-                    serviceCallStatus = GetMarsStatusFromDALSALORResponse(xmlResponse);
+                    serviceCallStatus = GetMarsStatusFromDALSALORResponse(jsonResponse);
 
-                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, xmlResponse, Severity.Error);
+                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, jsonResponse, Severity.Error);
 
                     response = null;
                 }
                 else
                 {
-                    response = serializer.Deserialize<ReverseRedeemResponse>(xmlResponse);
+                    response = serializer.Deserialize<ReverseRedeemResponse>(jsonResponse);
                     serviceCallStatus = PopulateStatus(ErrorFields.SUCCESS, new Dictionary<string, string>(), true);
                 }
 
@@ -946,22 +946,22 @@ namespace DALSALOR
                             {
                                 using (var streamRead = new StreamReader(stream))
                                 {
-                                    xmlResponse = streamRead.ReadToEnd();
+                                    jsonResponse = streamRead.ReadToEnd();
                                 }
                             }
                         }
                         // An empty error body falls back to the exception message, so the status
                         // parser always gets some text.
-                        if (string.IsNullOrEmpty(xmlResponse))
+                        if (string.IsNullOrEmpty(jsonResponse))
                         {
-                            xmlResponse = webException.Message;
+                            jsonResponse = webException.Message;
                         }
 
                     }
 
-                    serviceCallStatus = GetMarsStatusFromDALSALORResponse(xmlResponse);
+                    serviceCallStatus = GetMarsStatusFromDALSALORResponse(jsonResponse);
 
-                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, xmlResponse, Severity.Error);
+                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, jsonResponse, Severity.Error);
                 }
             }
             catch (Exception exception)
@@ -1117,7 +1117,7 @@ namespace DALSALOR
             serviceCallStatus = new ServiceStatus();
             string action = string.Empty;
             string programCode = string.Empty;
-            string xmlResponse = string.Empty;
+            string jsonResponse = string.Empty;
 
             try
             {
@@ -1126,9 +1126,9 @@ namespace DALSALOR
 
                 uri = ConfigurationManager.AppSettings["GenerateTokenEndPoint"];
 
-                xmlResponse = CallDALSALOR(uri, action, "POST", "", "", "");
+                jsonResponse = CallDALSALOR(uri, action, "POST", "", "", "");
 
-                tokenResponse = serializer.Deserialize<GenerateTokenResponse>(xmlResponse);
+                tokenResponse = serializer.Deserialize<GenerateTokenResponse>(jsonResponse);
 
                 // Get Demographics part
                 action = "GetCustomer";
@@ -1144,17 +1144,17 @@ namespace DALSALOR
 
                 };
                 var custRequestString = serializer.Serialize(custRequest);
-                xmlResponse = CallDALSALOR(uri, action, "GET", tokenResponse.data.accessToken, custRequestString, "");
+                jsonResponse = CallDALSALOR(uri, action, "GET", tokenResponse.data.accessToken, custRequestString, "");
 
-                if (xmlResponse.Contains("\"errors\":[") && xmlResponse.Contains("\"code\":"))
+                if (jsonResponse.Contains("\"errors\":[") && jsonResponse.Contains("\"code\":"))
                 {
-                    serviceCallStatus = GetMarsStatusFromDALSALORResponse(xmlResponse);
-                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, xmlResponse, Severity.Error);
+                    serviceCallStatus = GetMarsStatusFromDALSALORResponse(jsonResponse);
+                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, jsonResponse, Severity.Error);
                     response = null;
                 }
                 else
                 {
-                    response = serializer.Deserialize<GetCustomerResponse>(xmlResponse);
+                    response = serializer.Deserialize<GetCustomerResponse>(jsonResponse);
                     serviceCallStatus = PopulateStatus(ErrorFields.SUCCESS, new Dictionary<string, string>(), true);
                 }
             }
@@ -1177,20 +1177,20 @@ namespace DALSALOR
                             {
                                 using (var streamRead = new StreamReader(stream))
                                 {
-                                    xmlResponse = streamRead.ReadToEnd();
+                                    jsonResponse = streamRead.ReadToEnd();
                                 }
                             }
                         }
                     }
-                    if (string.IsNullOrEmpty(xmlResponse))
+                    if (string.IsNullOrEmpty(jsonResponse))
                     {
                         serviceCallStatus = GetMarsStatusFromDALSALORResponse(webException.Message);
                         EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, webException.Message, Severity.Error);
                     }
                     else
                     {
-                        serviceCallStatus = GetMarsStatusFromDALSALORResponse(xmlResponse);
-                        EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, xmlResponse, Severity.Error);
+                        serviceCallStatus = GetMarsStatusFromDALSALORResponse(jsonResponse);
+                        EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, jsonResponse, Severity.Error);
                     }
 
                 }
@@ -1383,7 +1383,7 @@ namespace DALSALOR
             serviceCallStatus = new ServiceStatus();
             string action = string.Empty;
             string programCode = string.Empty;
-            string xmlResponse = string.Empty;
+            string jsonResponse = string.Empty;
 
             try
             {
@@ -1391,9 +1391,9 @@ namespace DALSALOR
                 action = "GenerateToken";
                 uri = ConfigurationManager.AppSettings["GenerateTokenEndPoint"];
 
-                xmlResponse = CallDALSALOR(uri, action, "POST", "", "", "");
+                jsonResponse = CallDALSALOR(uri, action, "POST", "", "", "");
 
-                tokenResponse = serializer.Deserialize<GenerateTokenResponse>(xmlResponse);
+                tokenResponse = serializer.Deserialize<GenerateTokenResponse>(jsonResponse);
 
 
                 action = "GetCustomer";
@@ -1411,19 +1411,19 @@ namespace DALSALOR
                 var custRequestString = serializer.Serialize(custRequest);
                 // Same token-then-lookup sequence as the other lookups. Only the points summary is
                 // used from the result.
-                xmlResponse = CallDALSALOR(uri, action, "GET", tokenResponse.data.accessToken, custRequestString, "");
+                jsonResponse = CallDALSALOR(uri, action, "GET", tokenResponse.data.accessToken, custRequestString, "");
 
-                if (xmlResponse.Contains("\"errors\":[") && xmlResponse.Contains("\"code\":"))
+                if (jsonResponse.Contains("\"errors\":[") && jsonResponse.Contains("\"code\":"))
                 {
-                    serviceCallStatus = GetMarsStatusFromDALSALORResponse(xmlResponse);
+                    serviceCallStatus = GetMarsStatusFromDALSALORResponse(jsonResponse);
 
-                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, xmlResponse, Severity.Error);
+                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, jsonResponse, Severity.Error);
 
                     response = null;
                 }
                 else
                 {
-                    response = serializer.Deserialize<GetCustomerResponse>(xmlResponse);
+                    response = serializer.Deserialize<GetCustomerResponse>(jsonResponse);
                     serviceCallStatus = PopulateStatus(ErrorFields.SUCCESS, new Dictionary<string, string>(), true);
                 }
 
@@ -1447,22 +1447,22 @@ namespace DALSALOR
                             {
                                 using (var streamRead = new StreamReader(stream))
                                 {
-                                    xmlResponse = streamRead.ReadToEnd();
+                                    jsonResponse = streamRead.ReadToEnd();
                                 }
                             }
                         }
 
                     }
-                    if (string.IsNullOrEmpty(xmlResponse))
+                    if (string.IsNullOrEmpty(jsonResponse))
                     {
                         serviceCallStatus = GetMarsStatusFromDALSALORResponse(webException.Message);
                         EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, webException.Message, Severity.Error);
                     }
                     else
                     {
-                        serviceCallStatus = GetMarsStatusFromDALSALORResponse(xmlResponse);
+                        serviceCallStatus = GetMarsStatusFromDALSALORResponse(jsonResponse);
 
-                        EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, xmlResponse, Severity.Error);
+                        EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, jsonResponse, Severity.Error);
                     }
                 }
 
@@ -1704,7 +1704,7 @@ namespace DALSALOR
             serviceCallStatus = new ServiceStatus();
             string action = string.Empty;
             string programCode = string.Empty;
-            string xmlResponse = string.Empty;
+            string jsonResponse = string.Empty;
 
             try
             {
@@ -1712,31 +1712,31 @@ namespace DALSALOR
                 action = "GenerateToken";
                 uri = ConfigurationManager.AppSettings["GenerateTokenEndPoint"];
 
-                xmlResponse = CallDALSALOR(uri, action, "POST", "", "", "");
+                jsonResponse = CallDALSALOR(uri, action, "POST", "", "", "");
 
-                tokenResponse = serializer.Deserialize<GenerateTokenResponse>(xmlResponse);
+                tokenResponse = serializer.Deserialize<GenerateTokenResponse>(jsonResponse);
 
                 // Call Redeem        
                 action = "RedeemPoints";
                 uri = ConfigurationManager.AppSettings["RedeemPointsEndpoint"];
                 // The token is fetched first, then the redeem body is serialized with Json.NET.
                 // Property names are sent exactly as they appear on RedeemPointsRequest.
-                xmlResponse = CallDALSALOR(uri, action, "POST", tokenResponse.data.accessToken, JsonConvert.SerializeObject(redeemRequest), GetProgramCode(clientIdentifier));
+                jsonResponse = CallDALSALOR(uri, action, "POST", tokenResponse.data.accessToken, JsonConvert.SerializeObject(redeemRequest), GetProgramCode(clientIdentifier));
 
                 // A redeem can fail inside an HTTP 200 response. An errors array or a "success"
                 // value of the string "false" counts as failure.
-                if ((xmlResponse.Contains("\"errors\":[") && xmlResponse.Contains("\"code\":")) ||
-                    (xmlResponse.Contains("\"success\":\"false\"") || xmlResponse.Contains("\"success\": \"false\"")))
+                if ((jsonResponse.Contains("\"errors\":[") && jsonResponse.Contains("\"code\":")) ||
+                    (jsonResponse.Contains("\"success\":\"false\"") || jsonResponse.Contains("\"success\": \"false\"")))
                 {
-                    serviceCallStatus = GetMarsStatusFromDALSALORResponse(xmlResponse);
+                    serviceCallStatus = GetMarsStatusFromDALSALORResponse(jsonResponse);
 
-                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, xmlResponse, Severity.Error);
+                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, jsonResponse, Severity.Error);
 
                     response = null;
                 }
                 else
                 {
-                    response = serializer.Deserialize<RedeemPointsResponse>(xmlResponse);
+                    response = serializer.Deserialize<RedeemPointsResponse>(jsonResponse);
                     serviceCallStatus = PopulateStatus(ErrorFields.SUCCESS, new Dictionary<string, string>(), true);
                 }
 
@@ -1764,21 +1764,21 @@ namespace DALSALOR
                                     // The error body alone is parsed by
                                     // GetMarsStatusFromDALSALORResponse. The provider's
                                     // CorrelationId header is appended after a '|' in the log.
-                                    xmlResponse = streamRead.ReadToEnd();
+                                    jsonResponse = streamRead.ReadToEnd();
                                     correlationId = httpResponse?.Headers["CorrelationId"];
                                 }
                             }
                         }
 
-                        if (string.IsNullOrEmpty(xmlResponse))
+                        if (string.IsNullOrEmpty(jsonResponse))
                         {
-                            xmlResponse = webException.Message;
+                            jsonResponse = webException.Message;
                         }
                     }
 
-                    serviceCallStatus = GetMarsStatusFromDALSALORResponse(xmlResponse);
+                    serviceCallStatus = GetMarsStatusFromDALSALORResponse(jsonResponse);
 
-                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, xmlResponse + "| CorrelationId: " + correlationId, Severity.Error);
+                    EventServiceHelper.MakeLogEntry("Error message from DALSALOR for " + action, providerEvent, AppDomain.CurrentDomain.FriendlyName, jsonResponse + "| CorrelationId: " + correlationId, Severity.Error);
                 }
             }
             catch (Exception exception)
