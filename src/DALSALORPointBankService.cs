@@ -120,7 +120,6 @@ namespace DALSALOR
             // Converts a provider error body into a FAIL status. The status code always comes from
             // ErrorFields.FAIL. The provider's own code and message are placed only in
             // DisplayMessage, as "code|message".
-            ServiceStatus serviceCallStatus = new ServiceStatus();
             try
             {
                 // First attempt uses the generic error shape: an "errors" array, or a
@@ -194,7 +193,7 @@ namespace DALSALOR
         /// <returns></returns>
         private string CallDALSALOR(string uri, string action, string method, string token, string json, string categoryCode)
         {
-            var webRequest = default(HttpWebRequest);
+            HttpWebRequest webRequest = null;
             string jsonResponse = string.Empty;
             string detailMessage = string.Empty;
             // Default timeout is 30 seconds. An optional "TimeOut" app setting in milliseconds
@@ -245,10 +244,10 @@ namespace DALSALOR
                 {
                     GetCustomerRequest custRequest = serializer.Deserialize<GetCustomerRequest>(json);
                     NameValueCollection collection = HttpUtility.ParseQueryString(string.Empty);
-                    collection["identifierValue"] = (custRequest.identifierValue) ?? "";
-                    collection["identifierName"] = (custRequest.identifierName) ?? "";
-                    collection["source"] = (custRequest.source) ?? "";
-                    collection["embed"] = (custRequest.embed) ?? "";
+                    collection["identifierValue"] = custRequest.identifierValue ?? "";
+                    collection["identifierName"] = custRequest.identifierName ?? "";
+                    collection["source"] = custRequest.source ?? "";
+                    collection["embed"] = custRequest.embed ?? "";
                     string requestUrl = string.Format("{0}?{1}", uri, collection);
 
                     webRequest = (HttpWebRequest)WebRequest.Create(requestUrl);
@@ -262,9 +261,9 @@ namespace DALSALOR
                 {
                     GetCustomerRequest custRequest = serializer.Deserialize<GetCustomerRequest>(json);
                     NameValueCollection collection = HttpUtility.ParseQueryString(string.Empty);
-                    collection["external_id"] = ("Value");
-                    collection["points"] = ("Value");
-                    collection["skip_validation"] = ("Value");
+                    collection["external_id"] = "Value";
+                    collection["points"] = "Value";
+                    collection["skip_validation"] = "Value";
 
                     string requestUrl = string.Format("{0}?{1}", uri, collection);
 
@@ -470,7 +469,7 @@ namespace DALSALOR
                 }
                 else
                 {
-                    EventServiceHelper.MakeLogEntry("Validation Failed", marsEvent, AppDomain.CurrentDomain.FriendlyName, response.status.DetailedMessage[0].ToString(), Severity.Information);
+                    EventServiceHelper.MakeLogEntry("Validation Failed", marsEvent, AppDomain.CurrentDomain.FriendlyName, response.status.DetailedMessage[0], Severity.Information);
                 }
 
             }
@@ -517,7 +516,6 @@ namespace DALSALOR
              
             serviceCallStatus = new ServiceStatus();
             string action = string.Empty;
-            string programCode = string.Empty;
             string jsonResponse = string.Empty;
 
             try
@@ -525,7 +523,6 @@ namespace DALSALOR
                 // Two calls in order. The token must come first because its accessToken authorizes
                 // the customer lookup. If either call throws, the catch blocks below turn it into
                 // a status and the method returns null.
-                programCode = GetProgramCode(clientIdentifier);
                 action = "GenerateToken";
 
                 uri = ConfigurationManager.AppSettings["GenerateTokenEndPoint"];
@@ -775,7 +772,7 @@ namespace DALSALOR
                 }
                 else
                 {
-                    EventServiceHelper.MakeLogEntry("Validation Failed", marsEvent, AppDomain.CurrentDomain.FriendlyName, response.status.DetailedMessage[0].ToString(), Severity.Information);
+                    EventServiceHelper.MakeLogEntry("Validation Failed", marsEvent, AppDomain.CurrentDomain.FriendlyName, response.status.DetailedMessage[0], Severity.Information);
                 }
 
             }
@@ -887,7 +884,6 @@ namespace DALSALOR
             ReverseRedeemResponse response = null;
             serviceCallStatus = new ServiceStatus();
             string action = string.Empty;
-            string programCode = string.Empty;
             string jsonResponse = string.Empty;
 
             try
@@ -1040,7 +1036,6 @@ namespace DALSALOR
         private DemographicsSearchResult Demographics(ParticipantIdentity participantIdentity, ApplicationData appData, IEvent iEvent)
         {
             DemographicsSearchResult response = null;
-            string resultMessage = string.Empty;
             try
             {
                 bool requestValid = true;
@@ -1052,7 +1047,7 @@ namespace DALSALOR
                 }
                 else
                 {
-                    EventServiceHelper.MakeLogEntry("Validation Failed", marsEvent, AppDomain.CurrentDomain.FriendlyName, response.status.DetailedMessage[0].ToString(), Severity.Information);
+                    EventServiceHelper.MakeLogEntry("Validation Failed", marsEvent, AppDomain.CurrentDomain.FriendlyName, response.status.DetailedMessage[0], Severity.Information);
                 }
 
             }
@@ -1116,7 +1111,6 @@ namespace DALSALOR
             GetCustomerResponse response = null;
             serviceCallStatus = new ServiceStatus();
             string action = string.Empty;
-            string programCode = string.Empty;
             string jsonResponse = string.Empty;
 
             try
@@ -1324,7 +1318,6 @@ namespace DALSALOR
         private PointBalanceSearchResult PointBalance(ParticipantIdentity participantIdentity, ApplicationData appData, IEvent iEvent)
         {
             PointBalanceSearchResult response = null;
-            string resultMessage = string.Empty;
             try
             {
                 bool requestValid = true;
@@ -1336,7 +1329,7 @@ namespace DALSALOR
                 }
                 else
                 {
-                    EventServiceHelper.MakeLogEntry("Validation Failed", marsEvent, AppDomain.CurrentDomain.FriendlyName, response.status.DetailedMessage[0].ToString(), Severity.Information);
+                    EventServiceHelper.MakeLogEntry("Validation Failed", marsEvent, AppDomain.CurrentDomain.FriendlyName, response.status.DetailedMessage[0], Severity.Information);
                 }
 
             }
@@ -1382,12 +1375,10 @@ namespace DALSALOR
             GetCustomerResponse response = null;
             serviceCallStatus = new ServiceStatus();
             string action = string.Empty;
-            string programCode = string.Empty;
             string jsonResponse = string.Empty;
 
             try
             {
-                programCode = GetProgramCode(clientIdentifier);
                 action = "GenerateToken";
                 uri = ConfigurationManager.AppSettings["GenerateTokenEndPoint"];
 
@@ -1578,7 +1569,7 @@ namespace DALSALOR
                 }
                 else
                 {
-                    EventServiceHelper.MakeLogEntry("Validation Failed", marsEvent, AppDomain.CurrentDomain.FriendlyName, response.status.DetailedMessage[0].ToString(), Severity.Information);
+                    EventServiceHelper.MakeLogEntry("Validation Failed", marsEvent, AppDomain.CurrentDomain.FriendlyName, response.status.DetailedMessage[0], Severity.Information);
                 }
             }
             catch
@@ -1703,7 +1694,6 @@ namespace DALSALOR
             RedeemPointsResponse response = null;
             serviceCallStatus = new ServiceStatus();
             string action = string.Empty;
-            string programCode = string.Empty;
             string jsonResponse = string.Empty;
 
             try
@@ -1879,7 +1869,7 @@ namespace DALSALOR
                 }
                 else
                 {
-                    EventServiceHelper.MakeLogEntry("Validation Failed", marsEvent, AppDomain.CurrentDomain.FriendlyName, response.status.DetailedMessage[0].ToString(), Severity.Information);
+                    EventServiceHelper.MakeLogEntry("Validation Failed", marsEvent, AppDomain.CurrentDomain.FriendlyName, response.status.DetailedMessage[0], Severity.Information);
                 }
             }
             catch
@@ -2121,7 +2111,7 @@ namespace DALSALOR
                                 // The key is replaced without its braces, and the braces are then
                                 // stripped everywhere. So "{Key}" becomes the value and any other
                                 // braces in the template disappear.
-                                message = message.Replace(string.Format(@"{0}", param.Key), param.Value);
+                                message = message.Replace(param.Key, param.Value);
                                 message = message.Replace("{", "");
                                 message = message.Replace("}", "");
                             }
