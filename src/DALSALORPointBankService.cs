@@ -1987,9 +1987,9 @@ namespace DALSALOR
 
             ReturnPointsSearchResult returnResult = new ReturnPointsSearchResult();
 
-            // The transaction details are copied only when the status code is exactly 200. The
-            // cancel status is passed through either way.
-            if (cancelPointsSearchResult.status.StatusCode == 200)
+            // The transaction details are copied only when the status code is the success code.
+            // The cancel status is passed through either way.
+            if (cancelPointsSearchResult.status.StatusCode == GetStatusCodeFromErrorMessage(ErrorFields.SUCCESS))
             {
                 returnResult.transactionInformation = new TransactionInformation();
                 returnResult.transactionInformation.transactionReferenceCode = cancelPointsSearchResult.transactionInformation.transactionReferenceCode;
